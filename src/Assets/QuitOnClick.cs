@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class QuitOnClick: MonoBehaviour {
+    public void Quit() {
+        Application.Quit();
+    }
+}
