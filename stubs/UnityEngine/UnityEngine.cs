@@ -1,5 +1,4 @@
-// A stand-in for the Unity engine: only the members that the scripts and the example call. It runs frames,
-// coroutines, Destroy, Instantiate and audio timing for real; it draws nothing, plays no sound and has no physics.
+// A stand-in for the Unity engine, which can't be had here: only the members that the scripts and example call.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,49 +8,41 @@ using System.Reflection;
 namespace UnityEngine {
     public class Object {
         public string name;
-        internal bool destroyed;
 
         // As in Unity, a destroyed object counts as false.
-        public static implicit operator bool(Object o) => o is not null && !o.destroyed;
+        public static implicit operator bool(Object o) => o is GameObject gameObject ? gameObject.inScene : o is not null;
 
         public static void Destroy(Object obj) => Engine.pending.Add((GameObject)obj);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object {
-            Transform copy = Copy((original as GameObject).transform, parent);
-            copy.position = position;
-            return (T)(Object)copy.gameObject;
-        }
-
-        static Transform Copy(Transform original, Transform parent) {
-            Transform copy = new GameObject(original.gameObject.name).transform;
+            Transform from = (original as GameObject).transform, copy = new GameObject().transform;
             copy.SetParent(parent, false);
-            copy.localPosition = original.localPosition;
-            copy.localScale = original.localScale;
-            foreach (Transform child in original)
-                Copy(child, copy);
-            return copy;
+            copy.position = position;
+            copy.localScale = from.localScale;
+            foreach (Transform child in from)
+                Instantiate(child.gameObject, copy.position + child.localPosition, rotation, copy);
+            return (T)(Object)copy.gameObject;
         }
     }
 
     public class GameObject : Object {
-        readonly List<Component> components = new();
+        internal readonly List<Component> components = new();
         public Transform transform { get; }
         public GameObject gameObject => this;
         public bool activeSelf { get; private set; } = true;
 
-        public GameObject(string name = null) {
-            this.name = name;
-            transform = Add(new Transform());
+        internal bool inScene => transform.siblings.Contains(transform) && (transform.parent?.gameObject.inScene ?? true);
+
+        public GameObject() {
+            transform = AddComponent<Transform>();
             Engine.roots.Add(transform);
         }
 
         public void SetActive(bool value) => activeSelf = value;
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
-        public T AddComponent<T>() where T : Component, new() => Add(new T());
-        internal IEnumerable<MonoBehaviour> behaviours => components.OfType<MonoBehaviour>();
 
-        T Add<T>(T component) where T : Component {
-            component.gameObject = this;
+        public T AddComponent<T>() where T : Component, new() {
+            T component = new T { gameObject = this };
             components.Add(component);
             return component;
         }
@@ -72,8 +63,8 @@ namespace UnityEngine {
         internal List<Transform> siblings => parent == null ? Engine.roots : parent.children;
 
         public Vector3 position {
-            get => parent == null ? localPosition : parent.position + localPosition;
-            set => localPosition = parent == null ? value : value - parent.position;
+            get => localPosition + (parent?.position ?? default);
+            set => localPosition = value - (parent?.position ?? default);
         }
 
         public int childCount => children.Count;
@@ -91,10 +82,8 @@ namespace UnityEngine {
     }
 
     public class MonoBehaviour : Component {
-        internal bool started;
-
         public Coroutine StartCoroutine(IEnumerator routine) {
-            Coroutine coroutine = new() { routine = routine, owner = this };
+            Coroutine coroutine = new(routine, this);
             Engine.coroutines.Add(coroutine);
             coroutine.Step();
             return coroutine;
@@ -106,9 +95,8 @@ namespace UnityEngine {
             GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, null);
     }
 
-    public class Coroutine {
-        internal IEnumerator routine;
-        internal MonoBehaviour owner;
+    public class Coroutine(IEnumerator routine, MonoBehaviour owner) {
+        internal MonoBehaviour owner = owner;
         internal bool done;
         Coroutine waitFor;
         float wakeTime;
@@ -116,10 +104,7 @@ namespace UnityEngine {
         internal bool ready => waitFor?.done ?? Time.time >= wakeTime - 1e-4f;
 
         internal void Step() {
-            if (!routine.MoveNext()) {
-                done = true;
-                return;
-            }
+            done |= !routine.MoveNext();
             waitFor = routine.Current as Coroutine;
             wakeTime = Time.time + ((routine.Current as WaitForSeconds)?.seconds ?? 0);
         }
@@ -157,7 +142,6 @@ namespace UnityEngine {
     public class AudioClip : Object {
         internal float[] data;
         internal int frequency;
-        public float length => (float)data.Length / frequency;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
             new AudioClip { name = name, data = new float[lengthSamples], frequency = frequency };
@@ -168,18 +152,15 @@ namespace UnityEngine {
     public class AudioSource : Component {
         public AudioClip clip;
         public float volume = 1, pitch = 1;
-        bool playing;
-        float startTime;
-        float playedTime => Time.time - startTime;
+        float? startTime;
+        int at => (int)((Time.time - startTime ?? 0) * clip.frequency);
 
-        public bool isPlaying => playing && clip != null && playedTime < clip.length;
-
-        public void Play() => (playing, startTime) = (true, Time.time);
-
-        public void Stop() => playing = false;
+        public bool isPlaying => startTime != null && clip != null && at < clip.data.Length;
+        public void Play() => startTime = Time.time;
+        public void Stop() => startTime = null;
 
         public void GetOutputData(float[] samples, int channel) {
-            for (int i = 0, at = isPlaying ? (int)(playedTime * clip.frequency) : 0; i < samples.Length; i++)
+            for (int i = 0; i < samples.Length; i++)
                 samples[i] = isPlaying && at + i < clip.data.Length ? clip.data[at + i] : 0;
         }
     }
@@ -196,7 +177,7 @@ namespace UnityEngine {
 
     public class Rigidbody : Component {
         public RigidbodyConstraints constraints;
-        public float mass = 1;
+        public float mass;
     }
 
     public enum RigidbodyConstraints { FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32 }
@@ -206,52 +187,33 @@ namespace UnityEngine {
         internal static readonly List<Transform> roots = new();
         internal static readonly List<Coroutine> coroutines = new();
         internal static readonly List<GameObject> pending = new();
+        static readonly HashSet<MonoBehaviour> started = new();
 
-        public static void Clear() {
-            roots.Clear();
-            coroutines.Clear();
-            pending.Clear();
-            Time.frames = 0;
-        }
+        public static void Clear() => roots.Clear();
 
         // Runs seconds of frames; Run(0) only carries out the pending Destroy calls.
         public static void Run(float seconds) {
             Flush();
             for (int n = (int)Math.Round(seconds / Time.deltaTime); n > 0; n--) {
                 Time.frames++;
-                List<MonoBehaviour> live = new();
-                roots.ForEach(root => Collect(root, live));
-                foreach (MonoBehaviour behaviour in live.Where(b => !b.started)) {
-                    behaviour.started = true;
+                List<MonoBehaviour> live = roots.SelectMany(Active).SelectMany(transform => transform.gameObject.components.OfType<MonoBehaviour>()).ToList();
+                foreach (MonoBehaviour behaviour in live.Where(started.Add))
                     behaviour.Call("Start");
-                }
                 live.ForEach(behaviour => behaviour.Call("FixedUpdate"));
+                coroutines.RemoveAll(coroutine => coroutine.done || !live.Contains(coroutine.owner));
                 foreach (Coroutine coroutine in coroutines.ToList())
-                    if (!coroutine.done && !coroutine.owner.gameObject.destroyed && coroutine.ready)
+                    if (!coroutine.done && coroutine.ready)
                         coroutine.Step();
-                coroutines.RemoveAll(coroutine => coroutine.done || coroutine.owner.gameObject.destroyed);
                 Flush();
             }
         }
 
-        static void Collect(Transform transform, List<MonoBehaviour> live) {
-            if (!transform.gameObject.activeSelf)
-                return;
-            live.AddRange(transform.gameObject.behaviours);
-            transform.children.ForEach(child => Collect(child, live));
-        }
+        static IEnumerable<Transform> Active(Transform transform) =>
+            transform.gameObject.activeSelf ? transform.children.SelectMany(Active).Prepend(transform) : Enumerable.Empty<Transform>();
 
         static void Flush() {
-            foreach (GameObject gameObject in pending) {
-                gameObject.transform.siblings.Remove(gameObject.transform);
-                MarkDestroyed(gameObject.transform);
-            }
+            pending.ForEach(gameObject => gameObject.transform.siblings.Remove(gameObject.transform));
             pending.Clear();
-        }
-
-        static void MarkDestroyed(Transform transform) {
-            transform.gameObject.destroyed = true;
-            transform.children.ForEach(MarkDestroyed);
         }
     }
 }
