@@ -1,5 +1,4 @@
-// The Unity player's part: builds the scene that the scripts expect (with blank sounds), runs frames, and turns
-// typed commands into the UI's clicks and slider moves.
+// The Unity player's part: builds the scene, runs frames, and turns typed commands into the UI's clicks and sliders.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -64,7 +63,7 @@ public class Game {
         QuitButton = Make().AddComponent<QuitOnClick>();
     }
 
-    // A typed command, as the player's click or slider move; false when the player can't do it.
+    // A typed command as the player's input; false when the player can't do it.
     public bool Do(string line) {
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         float value = 0;

@@ -2,8 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// One class, so the tests run one at a time: they share the scene and the scripts' static fields, which outlive
-// a scene as in Unity.
+// One class: the tests share static fields, so they run one at a time.
 public class GameTests {
     static Game Play(params string[] commands) {
         RockSpawnController.physicalShards = 0;
@@ -69,7 +68,8 @@ public class GameTests {
 
     [Fact]
     public void RockCracksIntoTwoSmallerShardsWithTheSplitSound() {
-        Game game = Play("wait 11", "crush", "wait 4.3");
+        Game game = Play("wait 11", "crush");
+        Engine.Run(2.2f, 2); // slow frames: the rock cracks once
         Assert.All(Rocks(game), rock => Assert.Equal(2.085f / 1.4f, rock.localScale.x, 3));
         Assert.Equal(2, RockSpawnController.physicalShards);
         Assert.Equal(0.287f * 2.085f, game.Spawner.GetComponent<AudioSource>().volume, 3);

@@ -77,6 +77,7 @@ public class LiveRock: MonoBehaviour {
     }
 
     void KillPhysics() {
+        enabled = false;
         RockSpawnController.physicalShards--;
         Destroy(gameObject);
     }

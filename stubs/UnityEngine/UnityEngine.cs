@@ -1,4 +1,4 @@
-// A stand-in for the Unity engine, which can't be had here: only the members that the scripts and example call.
+// A stand-in for the Unity engine: only the members that the scripts and example call.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -82,6 +82,7 @@ namespace UnityEngine {
     }
 
     public class MonoBehaviour : Component {
+        public bool enabled = true;
         public Coroutine StartCoroutine(IEnumerator routine) {
             Coroutine coroutine = new(routine, this);
             Engine.coroutines.Add(coroutine);
@@ -92,7 +93,7 @@ namespace UnityEngine {
         public void StopCoroutine(Coroutine routine) => routine.done = true;
 
         internal void Call(string method) =>
-            GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, null);
+            (enabled ? GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) : null)?.Invoke(this, null);
     }
 
     public class Coroutine(IEnumerator routine, MonoBehaviour owner) {
@@ -191,15 +192,16 @@ namespace UnityEngine {
 
         public static void Clear() => roots.Clear();
 
-        // Runs seconds of frames; Run(0) only carries out the pending Destroy calls.
-        public static void Run(float seconds) {
+        // Runs seconds of frames of physicsSteps each; Run(0) only does pending Destroys.
+        public static void Run(float seconds, int physicsSteps = 1) {
             Flush();
             for (int n = (int)Math.Round(seconds / Time.deltaTime); n > 0; n--) {
                 Time.frames++;
                 List<MonoBehaviour> live = roots.SelectMany(Active).SelectMany(transform => transform.gameObject.components.OfType<MonoBehaviour>()).ToList();
                 foreach (MonoBehaviour behaviour in live.Where(started.Add))
                     behaviour.Call("Start");
-                live.ForEach(behaviour => behaviour.Call("FixedUpdate"));
+                for (int step = 0; step < physicsSteps; step++)
+                    live.ForEach(behaviour => behaviour.Call("FixedUpdate"));
                 coroutines.RemoveAll(coroutine => coroutine.done || !live.Contains(coroutine.owner));
                 foreach (Coroutine coroutine in coroutines.ToList())
                     if (!coroutine.done && coroutine.ready)
