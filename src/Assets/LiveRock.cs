@@ -62,8 +62,8 @@ public class LiveRock: MonoBehaviour {
             GameObject thisSplitRock = Instantiate(SplitRockPrefab, transform.position, transform.rotation, transform);
 
             RSC.PlayRockSplitSound(B);
-            GameObject shard1 = thisSplitRock.gameObject.transform.GetChild(0).gameObject;
-            GameObject shard2 = thisSplitRock.gameObject.transform.GetChild(1).gameObject;
+            GameObject shard1 = thisSplitRock.transform.GetChild(0).gameObject;
+            GameObject shard2 = thisSplitRock.transform.GetChild(1).gameObject;
             shard1.transform.SetParent(RockSpawner.transform, true);
             shard2.transform.SetParent(RockSpawner.transform, true);
             Vector3 shardSize = new Vector3(B, B, B) / 1.4f;

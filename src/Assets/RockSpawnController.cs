@@ -28,7 +28,7 @@ public class RockSpawnController: MonoBehaviour {
     }
 
     public void CreateFreshRock() {
-        spawnedBoulder = (GameObject) Instantiate(firstBoulderPrefab, transform.position, transform.rotation, transform);
+        spawnedBoulder = Instantiate(firstBoulderPrefab, transform.position, transform.rotation, transform);
         JControllerScript.SyncToNewRock(spawnedBoulder);
     }
 

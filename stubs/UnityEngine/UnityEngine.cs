@@ -28,7 +28,6 @@ namespace UnityEngine {
     public class GameObject : Object {
         internal readonly List<Component> components = new();
         public Transform transform { get; }
-        public GameObject gameObject => this;
         public bool activeSelf { get; private set; } = true;
 
         internal bool inScene => transform.siblings.Contains(transform) && (transform.parent?.gameObject.inScene ?? true);
