@@ -14,7 +14,7 @@ public class JCIntroController : MonoBehaviour {
     public AudioClip HeavySlide;
     public AudioClip HeavySlam;
 
-    IEnumerator singleFXRoutineIE;
+    IEnumerator introSequenceIE;
     IEnumerator pauseRoutineIE;
     Coroutine MainRoutine;
     Coroutine PauseRoutine;
@@ -22,8 +22,8 @@ public class JCIntroController : MonoBehaviour {
     void Start() {
         source = GetComponent<AudioSource>();
         FizzingLight = SceneLights[0];
-        singleFXRoutineIE = IntroSequence();
-        MainRoutine = StartCoroutine(singleFXRoutineIE);
+        introSequenceIE = IntroSequence();
+        MainRoutine = StartCoroutine(introSequenceIE);
     }
 
     IEnumerator IntroSequence() {

@@ -29,8 +29,8 @@ public class LiveRock: MonoBehaviour {
         myHitCoordinate = JCSliderControl.ReturnObjectHitPoint(B);
     }
 
-    public void UpdateHitPointOnChange(float new_hit_point) {
-        if (new_hit_point > myHitCoordinate)
+    public void UpdateHitPointOnChange(float newHitPoint) {
+        if (newHitPoint > myHitCoordinate)
             myHitCoordinate = JCSliderControl.ReturnObjectHitPoint(B);
     }
 
