@@ -91,8 +91,10 @@ namespace UnityEngine {
 
         public void StopCoroutine(Coroutine routine) => routine.done = true;
 
-        internal void Call(string method) =>
-            (enabled ? GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) : null)?.Invoke(this, null);
+        internal void Call(string method) {
+            if (enabled)
+                GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, null);
+        }
     }
 
     public class Coroutine(IEnumerator routine, MonoBehaviour owner) {
